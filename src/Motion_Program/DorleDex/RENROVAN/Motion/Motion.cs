@@ -52,7 +52,7 @@ namespace RENROVAN
                 }
                 return false;
             }
-            return true;
+            return false;
         }
 
         /// <summary>
