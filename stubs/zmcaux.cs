@@ -54,17 +54,17 @@ namespace cszmcaux
                     return;
                 }
                 m_dDpos = m_dTarget.Value;
-                m_dTarget = null;
                 if (m_nDatum == 1)
                 {
                     Start(m_dDpos + BACK_OFF, 0, 2);
+                    return;
                 }
-                else if (m_nDatum == 2)
+                if (m_nDatum == 2)
                 {
-                    Start(null, 0, 0);
-                    m_dDpos = 0;
+                    m_dDpos = 0;  // 回零完成, 原点处位置为 0
                     m_dOffset = 0;
                 }
+                Start(null, 0, 0);
             }
         }
 

@@ -24,9 +24,12 @@ namespace RENROVAN.Tests
         {
             m_Motion = motion;
             m_strIp = motion.IP_Address;
+            for (int n = 0; n < 64; n++)
+            {
+                motion.Set_Output(n, 0);
+            }
             for (int n = 0; n < 96; n++)
             {
-                motion.Set_Output(n % 64, 0);
                 In(n, false);
             }
             Until(() => Array.TrueForAll(motion.IO_Reselt, b => !b));
