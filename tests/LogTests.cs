@@ -31,7 +31,7 @@ namespace RENROVAN.Tests
         }
 
         [Fact]
-        public void Start_PurgesFilesOver30DaysOldAndFilesWithoutDate()
+        public void StartAndDailyCleanup_PurgeFilesOver30DaysOldAndFilesWithoutDate()
         {
             string strPath = NewFolder();
             string strOld = strPath + "Log" + DateTime.Today.AddDays(-40).ToString("_yyyy_MM_dd") + ".txt";
@@ -42,9 +42,15 @@ namespace RENROVAN.Tests
                 File.WriteAllText(strFile, "x");
             }
 
-            new CLog(strPath, "Log").Destroy();
+            CLog log = new CLog(strPath, "Log");
 
             Assert.False(File.Exists(strOld));
+            Assert.True(File.Exists(strRecent));
+            Assert.False(File.Exists(strOther));
+
+            File.WriteAllText(strOther, "x");
+            log.DeleteLog();
+            log.Destroy();
             Assert.True(File.Exists(strRecent));
             Assert.False(File.Exists(strOther));
         }

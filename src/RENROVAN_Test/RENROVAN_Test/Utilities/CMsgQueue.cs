@@ -158,16 +158,23 @@ namespace DorleDex
                 // 删除文件
                 foreach (string strFilePath in strFileNames)
                 {
-                    string strTempFileName = strFilePath.Substring((strFilePath.Length - 14));
-                    dtTempDate = DateTime.ParseExact(System.IO.Path.GetFileNameWithoutExtension(strTempFileName),
-                                                     "yyyy_MM_dd",
-                                                     null);
+                    try
+                    {
+                        string strTempFileName = strFilePath.Substring((strFilePath.Length - 14));
+                        dtTempDate = DateTime.ParseExact(System.IO.Path.GetFileNameWithoutExtension(strTempFileName),
+                                                         "yyyy_MM_dd",
+                                                         null);
 
-                    int nGap = (dtToday.Year - dtTempDate.Year) * 365 +
-                               (dtToday.Month - dtTempDate.Month) * 30 +
-                               (dtToday.Day - dtTempDate.Day);
+                        int nGap = (dtToday.Year - dtTempDate.Year) * 365 +
+                                   (dtToday.Month - dtTempDate.Month) * 30 +
+                                   (dtToday.Day - dtTempDate.Day);
 
-                    if (nGap > 30)
+                        if (nGap > 30)
+                        {
+                            System.IO.File.Delete(strFilePath);
+                        }
+                    }
+                    catch (Exception)
                     {
                         System.IO.File.Delete(strFilePath);
                     }
