@@ -190,6 +190,9 @@ namespace RENROVAN.Tests
             {
                 s_Motion.Set_Speed(4, 1000);
                 s_Motion.Move_ABS(4, 20);
+                s_Motion.CunLiao_Initial(out m_bResult, out m_strMessage);  // NG 存料处无料
+                Assert.False(m_bResult);
+                Assert.Equal("NG存料处，无料，回原失败，请人工放料", m_strMessage);
                 machine.Set(48, true);          // NG 存料处有料
                 Ok(s_Motion.NG_Initial);
                 Assert.Equal(0f, s_Motion.GetMpos(4));

@@ -952,6 +952,7 @@ namespace RENROVAN
             {
                 Result = false;
                 message = "NG存料处，无料，回原失败，请人工放料";
+                return;
             }
             if (IO_Reselt[57] && IO_Reselt[58])
             {////判断储料移载气缸是否都在原位
