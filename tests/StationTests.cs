@@ -56,6 +56,7 @@ namespace RENROVAN.Tests
         [Fact]
         public void Loader_InitialisesRisesFeedsPushesOutAndLowers()
         {
+            bool bStuck = false;                // 载玻片卡在格子里
             using (Machine machine = new Machine(s_Motion, x =>
             {
                 x.In(13, x.Out(11));            // 气缸1 伸出
@@ -64,7 +65,7 @@ namespace RENROVAN.Tests
                 {
                     x.In(15, true);             // 推料电机后退到后感应
                 }
-                x.In(16, x.Out(8));             // 吹气使载玻片到最前段
+                x.In(16, x.Out(8) && !bStuck);  // 吹气使载玻片到最前段
                 x.In(9, x.Pos(3) >= 100);       // 载玻片到上料感应
                 x.In(6, x.Pos(3) <= 0);         // 升降下降到位
             }))
@@ -76,6 +77,10 @@ namespace RENROVAN.Tests
                 Assert.InRange(s_Motion.GetMpos(3), 100f, 200f);
                 Ok(s_Motion.ShangLiaoJi_ShangLiao);
                 Ok(s_Motion.ShangLiaoJi_ChuLiao);
+                bStuck = true;
+                s_Motion.ShangLiaoJi_ChuLiao(out m_bResult, out m_strMessage);  // 5 秒内载玻片未离开格子
+                Assert.False(m_bResult);
+                Assert.Equal("上料机出料异常", m_strMessage);
                 Ok(s_Motion.ShangLiaoJi_HuanLiao);
                 Assert.InRange(s_Motion.GetMpos(3), -100f, 0f);
                 Assert.Equal("10000000", new string(s_Motion.GetzOutput_IO(), 4, 8));  // 推料电机在前, 吹气, 推料, 气缸关闭

@@ -1173,6 +1173,8 @@ namespace RENROVAN
                             if (IO_Reselt[16] == true)////是否载玻片离开定位格子到最前段
                             {
                                 zmcaux.ZAux_Direct_SetOp(g_handle, 8, 0);///载玻片离开定位格子到最前段
+                                Result = true;
+                                message = "OK";
                                 break;
 
 
@@ -1189,8 +1191,6 @@ namespace RENROVAN
                             if (IO_Reselt[15] == true)
                             {
                                 zmcaux.ZAux_Direct_SetOp(g_handle, 9, 0);//推料气缸回退
-                                Result = true;
-                                message = "OK";
                                 m_cLog.SendLogMsg("上料机-出料电机后退到位");
                                 break;
                             }
