@@ -164,6 +164,9 @@ namespace RENROVAN.Tests
             }))
             {
                 s_Motion.Set_Speed(4, 500);
+                s_Motion.OK_ChuLiao(out m_bResult, out m_strMessage);  // 6 秒内载玻片未到 23
+                Assert.False(m_bResult);
+                Assert.Equal("OK-皮带入料超时", m_strMessage);
                 swSlide.Restart();
                 Ok(s_Motion.OK_ChuLiao);
                 swSlide.Restart();

@@ -1925,7 +1925,7 @@ namespace RENROVAN
                         m_cLog.SendLogMsg("OK-皮带入料超时");
                         Result = false;
                         message = "OK-皮带入料超时";
-                        break;
+                        return;
                     }
                     if (IO_Reselt[23] == true) //OK皮带载玻片已经到位了
                     {
