@@ -2142,13 +2142,13 @@ namespace RENROVAN
             zmcaux.ZAux_Direct_SetOp(g_handle, 25, 0);//载玻片夹紧气缸关闭
             try
             {
-                int[] Axis_Valueee = new int[2];
+                int[] Axis_Value = new int[2];
                 zmcaux.ZAux_Direct_Single_MoveAbs(g_handle, 4, 589);
                 while (true)
                 {
                     System.Threading.Thread.Sleep(5);
-                    zmcaux.ZAux_Direct_GetIfIdle(g_handle, 4, ref Axis_Valueee[1]);
-                    if (Axis_Valueee[1] == -1)
+                    zmcaux.ZAux_Direct_GetIfIdle(g_handle, 4, ref Axis_Value[1]);
+                    if (Axis_Value[1] == -1)
                     {
                         break;
                     }
