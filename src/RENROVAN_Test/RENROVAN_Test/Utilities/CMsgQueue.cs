@@ -49,15 +49,11 @@ namespace DorleDex
 
             DateTime dtToday = DateTime.Today;
             DateTime dtTempDate = new DateTime();
-            string strTempDate;
-
-            strTempDate = dtToday.ToString("yyyy_MM_dd");
 
             if (Directory.Exists(m_strFilePath))
             {
                 // 获取目录下, 文件名称
                 string[] strFileNames = Directory.GetFiles(m_strFilePath);
-                System.Collections.IEnumerator ie = strFileNames.GetEnumerator();
 
                 // 删除文件
                 foreach (string strLogFilePath in strFileNames)
@@ -145,15 +141,11 @@ namespace DorleDex
         {
             DateTime dtToday = DateTime.Today;
             DateTime dtTempDate = new DateTime();
-            string strTempDate;
-
-            strTempDate = dtToday.ToString("yyyy_MM_dd");
 
             if (Directory.Exists(m_strFilePath))
             {
                 // 获取目录下, 文件名称
                 string[] strFileNames = Directory.GetFiles(m_strFilePath);
-                System.Collections.IEnumerator ie = strFileNames.GetEnumerator();
 
                 // 删除文件
                 foreach (string strFilePath in strFileNames)
